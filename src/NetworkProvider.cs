@@ -64,8 +64,7 @@ namespace GalneZa.Pebble.Client {
         }
 
         /// <summary>
-        /// Not subscribed in ConnectToServer, so the success callback is never invoked by the shown
-        /// code.
+        /// Fires the success callback at most once per connect attempt, then clears it.
         /// </summary>
         private void connection_ConnectionOpen(GruntConnection connection) {
 
@@ -87,6 +86,7 @@ namespace GalneZa.Pebble.Client {
             }
             // Uses the host and port from SetAddress; the XOR wrapper encodes the traffic.
             connection = new GruntTcpConnection(host, port, GameServerNotifications.Messages.MessageFactory.Instance, false, new XORConnectionWrapper());
+            connection.ConnectionOpen += connection_ConnectionOpen;
             connection.ConnectionClosed += connection_ConnectionClosed;
             connection.Start();
         }

@@ -352,10 +352,9 @@ namespace GalneZa.Pebble.Client
 			BusinessEmpire empire = GameStateUpdater.Instance.StarterEmpire;
 			int mostExpensiveUpgradeAvailableToPurchase = 0;
 			BaseUpgradeStats stats = AngelUpgradeStats.Get;
-			// The start position is looked up with the highest cash upgrade ID inside the seed
-			// upgrade list; when that ID is absent from this list the -1 is clamped to 0, so the
-			// scan begins at index 1.
-			int index = Math.Max (0, stats.GetIDs ().IndexOf (empire.GetMaxCashUpgradeID ())) + 1;
+			// The scan starts one past the highest seed upgrade already owned; with none owned the
+			// -1 is clamped to 0, so the scan begins at index 1.
+			int index = Math.Max (0, stats.GetIDs ().IndexOf (empire.GetMaxSeedUpgradeID ())) + 1;
 			for (int i = index; i < stats.GetIDs ().Count; i++) {
 				int upgradeID = stats.GetIDs () [i];
 				// Seed upgrades are priced in seeds, so the cost is compared with the empire's
@@ -544,13 +543,13 @@ namespace GalneZa.Pebble.Client
 			SetStateOfObject (growthUnlocksScreen, state);
 			if (state) {
 
-				// The next unlock count is computed once and used for both the count label and the
-				// bonus label, keeping the two in agreement.
+				// The count label shows the next global unlock's count; the bonus label reads that
+				// unlock by its id.
 				int nextValue = empire.GetNextGlobalUnlockCount ();
 
 				
 				UpdateNextUnlockValue (nextValue, BusinessType.CANNABIS);
-				UpdateNextUnlockBonus (nextValue, BusinessType.CANNABIS, Data.AllUnlockStats.Get[BusinessType.CANNABIS]);
+				UpdateNextUnlockBonus (empire.GetNextGlobalUnlockId (), BusinessType.CANNABIS, Data.AllUnlockStats.Get[BusinessType.CANNABIS]);
 
 				currentScreen = ScreenEnum.GROWTHUNLOCKSCREEN;
 			} else {
@@ -567,7 +566,7 @@ namespace GalneZa.Pebble.Client
 		}
 
 		public void UpdateNextUnlockBonus (int value, BusinessType businessType, UnlockStats stats) {
-			if (stats.getBonusType (value) == GlobalUnlockBonus.GROW_SPEED_BONUS) {
+			if (stats.getBonusType (value) == UnlockStats.BonusType.SPEED) {
 				nextMultiplierTexts [(int)businessType].text = "Speed of Profits Doubled!";
 			} else {
 				nextMultiplierTexts [(int)businessType].text = Strings.GetBusinessString (businessType) + " Profits x" + stats.getMultiplier (value) + "!";
@@ -584,7 +583,7 @@ namespace GalneZa.Pebble.Client
 			DisplayDataUtil displayDataUtil = FindObjectOfType<DisplayDataUtil>();
 			unlockItemImage.sprite = displayDataUtil.GetUnlockIcon(businessType);
 			unlockItemHeader.text = stats.getName (unlockID);
-			if (stats.getBonusType (unlockID) == GlobalUnlockBonus.GROW_SPEED_BONUS) {
+			if (stats.getBonusType (unlockID) == UnlockStats.BonusType.SPEED) {
 				unlockItemDescription.text = "Speed of Profits Doubled!";
 			} else {
 				unlockItemDescription.text = Strings.GetBusinessString (businessType) + " Profits x" + profitMultiplier;

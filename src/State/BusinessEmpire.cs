@@ -250,6 +250,15 @@ namespace GalneZa.Pebble.Client.State {
             }
         }
 
+        /* Set up the businesses and the multipliers; unlocks bought from now on show their popup */
+        public void Initialize() {
+            foreach (Business business in Businesses.Values) {
+                business.Initialize();
+            }
+            InitializeMultipliers();
+            initialized = true;
+        }
+
         /* Calculate the multipliers to be applied to businesses */
         private void InitializeMultipliers() {
             AllProfitMultiplier = 1;
@@ -499,6 +508,10 @@ namespace GalneZa.Pebble.Client.State {
                 return stats.getCount(unlockID);
             }
             return -1;
+        }
+
+        public int GetNextGlobalUnlockId() {
+            return nextEverythingUnlockCountId;
         }
 
         public int GetNextGlobalUnlockCount() {

@@ -13,8 +13,8 @@ namespace GalneZa.Pebble.Client.State {
 		/// Cached so the Gender property can map its bool to the enum without repeating the enum
 		/// type name.
 		/// </summary>
-		private static readonly Gender MALE = Gender.MALE;
-		private static readonly Gender FEMALE = Gender.FEMALE;
+		private static readonly Gender MALE = GameServerNotifications.Messages.Gender.MALE;
+		private static readonly Gender FEMALE = GameServerNotifications.Messages.Gender.FEMALE;
 
 		/// <summary>
 		/// Core server-side profile data; Name, Diamonds and the creation and login times read

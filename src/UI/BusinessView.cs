@@ -288,11 +288,10 @@ namespace GalneZa.Pebble.Client.UI
 			
 			// Turn the manager ownership indicator on or off
 			var business = Empire.getBusiness (BusinessType);
-			// Only a business that is owned, has a manager and has effects on counts as on, but
-			// when that changes the effect is set to HasManager alone.
+			// Only a business that is owned, has a manager and has effects on counts as on.
 			var managerState = currBusinessLevel > 0 && business.HasManager && isEffectsOn;
 			if(managerState != managerOwnedEffect.activeSelf)
-				managerOwnedEffect.SetActive (business.HasManager);
+				managerOwnedEffect.SetActive (managerState);
 		}
 
 		/// <summary>

@@ -386,7 +386,7 @@ namespace GalneZa.Pebble.Client.UI
             else
             {
                 ScreenManager system = GameObject.FindObjectOfType<ScreenManager>();
-                system.ShowUIPrefab(system.notEnoughDiamondsPrefab);
+                system.ShowUIPrefab(system.notEnoughDiamondsPrefab, true);
                 Debug.Log("Failed to buy upgrade " + DiamondUpgradeStats.Get + ", id=" + message.UpgradeId);
             }
         }

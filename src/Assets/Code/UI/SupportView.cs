@@ -25,7 +25,7 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
         {
             // Assumes a ScreenManager exists in the scene. Otherwise this throws a
             // NullReferenceException.
-            ScreenManager screenManager = Object.FindObjectOfType<ScreenManager>();
+            ScreenManager screenManager = UnityEngine.Object.FindObjectOfType<ScreenManager>();
             screenManager.PopScreen();
         }
 

@@ -94,8 +94,8 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
             // which returns 0, so the index throws.
             short managerID = (short)validManagers[Random.Range(0, validManagers.Count)];
 
-            signature.text = "-" + WelcomeBackStats.getManagerName((short)managerID);
-            flavorText.text = WelcomeBackStats.getManagerQuote((short)managerID);
+            signature.text = "-" + ManagerStats.getManagersName((short)managerID);
+            flavorText.text = ManagerStats.getManagerQuote((short)managerID);
 
             portraitBackground.sprite = DisplayDataUtil.GetManagerIcon((short)managerID);
         }
