@@ -140,7 +140,7 @@ namespace GalneZa.Pebble.Client.State {
             LastCollectionTime = new DateTime(now);
 
             //Reset ads on new day
-            if (LastCollectionTime.Day != LastAdResetTime.Day) {
+            if (LastCollectionTime.Date != LastAdResetTime.Date) {
                 LastAdResetTime = LastCollectionTime;
                 WatchedAdCount = 0;
             }

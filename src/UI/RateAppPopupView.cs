@@ -16,9 +16,9 @@ namespace GalneZa.Pebble.Client.UI
 
         public void OnYesPressed()
         {
-            // Destroying the popup first is safe because the rest of this method still runs; the
+            // Closing the popup first is safe because the rest of this method still runs; the
             // object is only removed at the end of the frame.
-            Object.Destroy(transform.gameObject);
+            ScreenManager.Instance.PopScreen();
 
             // Opens the store page for this bundle identifier, then grants the reward without
             // waiting for any confirmation from the store.
@@ -29,7 +29,7 @@ namespace GalneZa.Pebble.Client.UI
 
         public void OnNoPressed()
         {
-            Object.Destroy(transform.gameObject);
+            ScreenManager.Instance.PopScreen();
         }
     }
 }

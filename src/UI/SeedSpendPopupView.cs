@@ -53,12 +53,12 @@ namespace GalneZa.Pebble.Client.UI
             }
 
             // The popup closes whether or not the purchase succeeded.
-            Object.Destroy(transform.gameObject);
+            ScreenManager.Instance.PopScreen();
         }
 
         public void OnNoPressed()
         {
-            Object.Destroy(transform.gameObject);
+            ScreenManager.Instance.PopScreen();
         }
 
         public void SetData(bool isManager, int itemID)

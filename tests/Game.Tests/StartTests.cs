@@ -1,6 +1,8 @@
 using System;
 using GalneZa.Pebble.Client;
+using GalneZa.Pebble.Client.State;
 using GalneZa.Pebble.Client.UI;
+using GalneZa.Pebble.Client.Util;
 using GalneZa.Pebble.GameServerNotifications.Messages;
 using UnityEngine;
 using Xunit;
@@ -14,6 +16,25 @@ namespace Game.Tests
             TestScene.Reset();
         }
 
+        /// <summary>
+        /// Quits, which saves, and starts again in the same data folder, as a second run of the
+        /// Player does.
+        /// </summary>
+        private static void Restart(bool withScreens)
+        {
+            PlayerLoop.Quit();
+            PlayerLoop.Reset();
+            if (withScreens)
+            {
+                TestScene.CreateMainScene();
+            }
+            else
+            {
+                TestScene.CreateSystem();
+                PlayerLoop.Frame();
+            }
+        }
+
         [Fact]
         public void NewGameSetsUpTheEmpireAndAsksForAnAvatar()
         {
@@ -24,6 +45,62 @@ namespace Game.Tests
             Assert.Equal(6, TestScene.Empire.Resources.Count);
             Assert.Equal(MainTutorialStep.CHOOSE_AVATAR, TestScene.User.MainTutorialStep);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<ChooseAvatarPopupView>());
+        }
+
+        [Fact]
+        public void SavedGameComesBackAfterARestart()
+        {
+            TestScene.CreateSystem();
+            PlayerLoop.Frame();
+            BusinessEmpire empire = TestScene.Empire;
+            empire.Cash = 300000;
+            Assert.True(empire.BuyCashUpgrade(1));
+            Assert.True(empire.BuyManager(2, true));
+            empire.Buy(BusinessType.GROW_POT, 24);
+            empire.GiveAdReward();
+            TestScene.User.Diamonds = 12;
+            TestScene.User.Gender = true;
+            TestScene.User.MainTutorialStep = MainTutorialStep.Rock;
+            double savedCash = empire.Cash;
+
+            Restart(false);
+
+            empire = TestScene.Empire;
+            Assert.Equal(12, TestScene.User.Diamonds);
+            Assert.True(TestScene.User.Gender);
+            Assert.Equal(MainTutorialStep.Rock, TestScene.User.MainTutorialStep);
+            Assert.Equal(25, empire.GetBusinessLevel(BusinessType.GROW_POT));
+            Assert.True(empire.HasCashUpgrade(1));
+            Assert.True(empire.Businesses[BusinessType.ROLL_JOINTS].HasManager);
+            Assert.Equal(1, empire.WatchedAdCount);
+            Assert.True(empire.Cash >= savedCash);
+            // Upgrade 1 triples the pots; their first unlock at 25 doubles their speed.
+            Assert.Equal(3, empire.Businesses[BusinessType.GROW_POT].ProfitMultiplier);
+            Assert.Equal(2, empire.Businesses[BusinessType.GROW_POT].SpeedMultiplier);
+        }
+
+        [Fact]
+        public void TimeAwayPaysTheManagedBusinessesAndWelcomesThePlayerBack()
+        {
+            TestScene.CreateSystem();
+            PlayerLoop.Frame();
+            TestScene.Empire.Cash = 1000;
+            Assert.True(TestScene.Empire.BuyManager(1, false));
+            DateTime hourAgo = DateTime.Now.AddHours(-1);
+            TestScene.Empire.getBusiness(BusinessType.GROW_POT).LastActivated = hourAgo;
+            TestScene.Empire.data.LastCollectionTime = hourAgo;
+
+            Restart(true);
+            PlayerLoop.Frame();
+
+            // An hour of 0.6 second cycles at 1 each.
+            double cash = TestScene.Empire.Cash;
+            Assert.InRange(cash, 5990, 6000);
+            string unit;
+            Assert.Equal("$" + LargeNumberHelper.toString(cash, out unit), TestScene.Text("CashText").text);
+            Assert.Contains("01h", TestScene.Text("TimeAway").text);
+            Assert.Equal("-Gus the Grower", TestScene.Text("Signature").text);
+            Assert.Equal("Your pots never looked greener.", TestScene.Text("FlavorText").text);
         }
     }
 }
