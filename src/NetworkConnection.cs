@@ -21,7 +21,7 @@ namespace GalneZa.Pebble.Client
             ConnectToServer();
         }
 
-        public void ConnectToServer()
+        private void ConnectToServer()
         {
             if (networkProvider != null)
             {
