@@ -28,8 +28,6 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 
-        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>(false);
-
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Array.FindAll(gameObject.GetComponentsInChildren<Component>(includeInactive), type.IsInstanceOfType);
@@ -97,14 +95,12 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentTransform; }
-            set { SetParent(value); }
+            set { SetParent(value, true); }
         }
 
         public int childCount => children.Count;
 
         public Transform GetChild(int index) => children[index];
-
-        public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {

@@ -15,10 +15,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -77,8 +73,6 @@ namespace UnityEngine
 
         /// <summary>Depth-first, self first, only on objects active in the hierarchy.</summary>
         public T GetComponentInChildren<T>() => Subtree(false).SelectMany(go => go.components).OfType<T>().FirstOrDefault();
-
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Subtree(includeInactive).SelectMany(go => go.components).OfType<T>().ToArray();
 

@@ -129,21 +129,13 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, int> ints = new Dictionary<string, int>();
 
-        public static int GetInt(string key) => GetInt(key, 0);
-
         public static int GetInt(string key, int defaultValue) => ints.TryGetValue(key, out int value) ? value : defaultValue;
 
         public static void SetInt(string key, int value) => ints[key] = value;
 
-        public static bool HasKey(string key) => ints.ContainsKey(key);
-
         public static void DeleteKey(string key) => ints.Remove(key);
 
         public static void DeleteAll() => ints.Clear();
-
-        public static void Save()
-        {
-        }
     }
 
     public static class Resources

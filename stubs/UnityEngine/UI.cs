@@ -12,8 +12,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => listeners.Add(call);
 
-        public void RemoveAllListeners() => listeners.Clear();
-
         /// <summary>Calls the listeners with the engine's SynchronizationContext current.</summary>
         public void Invoke()
         {
