@@ -252,6 +252,8 @@ namespace GalneZa.Pebble.Client.State {
 
         /* Set up the businesses and the multipliers; unlocks bought from now on show their popup */
         public void Initialize() {
+            AllProfitMultiplier = 1;
+            AllSpeedMultiplier = 1;
             foreach (Business business in Businesses.Values) {
                 business.Initialize();
             }
@@ -439,8 +441,8 @@ namespace GalneZa.Pebble.Client.State {
                 }
             }
             // This applies every global unlock the lowest business count now meets, advancing the
-            // stored index as it goes.
-            while (nextEverythingCount <= minCount) {
+            // stored index as it goes, and stops past the last one, whose count reads -1.
+            while (nextEverythingCount >= 0 && nextEverythingCount <= minCount) {
                 ApplyUnlock(everythingStats, nextEverythingUnlockCountId, true);
                 nextEverythingUnlockCountId++;
                 nextEverythingCount = everythingStats.getCount(nextEverythingUnlockCountId);

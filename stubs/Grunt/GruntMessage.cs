@@ -36,10 +36,6 @@ namespace GalneZa.Grunt
         public GruntException(string message) : base(message)
         {
         }
-
-        public GruntException(string message, Exception innerException) : base(message, innerException)
-        {
-        }
     }
 }
 

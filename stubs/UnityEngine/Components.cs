@@ -16,19 +16,11 @@ namespace UnityEngine
             set { gameObject.name = value; }
         }
 
-        public string tag
-        {
-            get { return gameObject.tag; }
-            set { gameObject.tag = value; }
-        }
-
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Array.FindAll(gameObject.GetComponentsInChildren<Component>(includeInactive), type.IsInstanceOfType);
 
@@ -92,11 +84,7 @@ namespace UnityEngine
         {
         }
 
-        public Transform parent
-        {
-            get { return parentTransform; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent => parentTransform;
 
         public int childCount => children.Count;
 
@@ -149,10 +137,7 @@ namespace UnityEngine
     {
         public enum Edge
         {
-            Left,
-            Right,
-            Top,
-            Bottom
+            Left
         }
 
         /// <summary>Settable so a host can give the layout a size.</summary>
@@ -162,24 +147,19 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>From the left edge, the one edge the scripts use, size is the width.</summary>
         public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
         {
-            if (edge == Edge.Left || edge == Edge.Right)
-            {
-                rect.width = size;
-            }
-            else
-            {
-                rect.height = size;
-            }
+            rect.width = size;
         }
     }
 
     public class AudioSource : Behaviour
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() => isPlaying = true;
+        /// <summary>No sound here.</summary>
+        public void Play()
+        {
+        }
     }
 
     public class Animator : Behaviour

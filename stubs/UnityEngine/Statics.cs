@@ -9,12 +9,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
         Delete = 127
     }
 
@@ -89,19 +84,17 @@ namespace UnityEngine
 
     public enum ScreenOrientation
     {
-        Portrait,
-        PortraitUpsideDown,
-        LandscapeLeft,
-        LandscapeRight
+        Portrait
     }
 
+    /// <summary>No device screen here: the orientation settings are taken and have no effect.</summary>
     public static class Screen
     {
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; }
-        public static bool autorotateToLandscapeRight { get; set; }
-        public static ScreenOrientation orientation { get; set; }
+        public static bool autorotateToPortrait { set { } }
+        public static bool autorotateToPortraitUpsideDown { set { } }
+        public static bool autorotateToLandscapeLeft { set { } }
+        public static bool autorotateToLandscapeRight { set { } }
+        public static ScreenOrientation orientation { set { } }
     }
 
     public static class SystemInfo

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's UI and event types (no Unity here): Graphic, Text, Image, RawImage, Button, Toggle, InputField, UnityEvent.
+// Stand-in for the Unity engine's UI and event types (no Unity here): Graphic, Text, Image, RawImage, Button, Toggle, InputField, UnityEvent;
+// also the empty UnityEngine.EventSystems and UnityEngine.SocialPlatforms namespaces and the SQLite4Unity3d plug-in's namespace, which the scripts only import.
 using System;
 using System.Collections.Generic;
 
@@ -83,7 +84,7 @@ namespace UnityEngine.UI
         {
         }
 
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class Toggle : Selectable

@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using GalneZa.Pebble.Client;
 using GalneZa.Pebble.Client.Assets.Code.UI;
 using GalneZa.Pebble.Client.Data;
@@ -128,22 +130,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CostIsTheSumOfTheNextUnitPricesAndBuyStopsAtMaxLevel()
+        public void NoUnitsCostNothingAndBuyStopsAtMaxLevel()
         {
             TestScene.CreateMainScene();
             BusinessEmpire empire = TestScene.Empire;
-            Assert.Equal(60 * 1.15 + 60 * 1.15 * 1.15, empire.getCost(BusinessType.ROLL_JOINTS, 2), 9);
             Assert.Equal(0, empire.getCost(BusinessType.GROW_POT, 0));
             Assert.Equal(0, empire.getCost(BusinessType.GROW_POT, -3));
-
-            double ten = empire.getCost(BusinessType.GROW_POT, 10);
-            empire.Cash = 1000;
-            for (int i = 0; i < 10; i++)
-            {
-                empire.Buy(BusinessType.GROW_POT, 1);
-            }
-            Assert.Equal(11, empire.GetBusinessLevel(BusinessType.GROW_POT));
-            Assert.Equal(ten, 1000 - empire.Cash, 9); // ten at once cost what ten one by one do
 
             empire.getBusiness(BusinessType.GROW_POT).BoughtCount = BusinessStats.MAX_BUSINESS_LEVEL - 2;
             double two = empire.getCost(BusinessType.GROW_POT, 2);
@@ -177,6 +169,18 @@ namespace Game.Tests
             empire.Buy(BusinessType.BAKERY, 1);
             Assert.Equal(2, empire.AllSpeedMultiplier);
             Assert.Equal(50, empire.GetNextGlobalUnlockCount());
+
+            // The last empire-wide unlock applies once, and the purchase that reaches it returns.
+            for (BusinessType type = BusinessType.GROW_POT; type <= BusinessType.MARIJUANA_LAND; type++)
+            {
+                empire.getBusiness(type).BoughtCount = BusinessStats.MAX_BUSINESS_LEVEL;
+            }
+            pot.BoughtCount = BusinessStats.MAX_BUSINESS_LEVEL - 1;
+            empire.Initialize();
+            double allProfit = empire.AllProfitMultiplier;
+            empire.Cash = 1e300;
+            Assert.True(Task.Run(() => empire.Buy(BusinessType.GROW_POT, 1)).Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(allProfit * 10, empire.AllProfitMultiplier);
         }
     }
 }

@@ -40,6 +40,14 @@ namespace Game.Tests
             screenManager.PrestigeSeedScreenState(true);
             PlayerLoop.Frame(0.5f);
             AssertHighlighted("HarvestButton", 2, false);
+
+            // An affordable new seed upgrade, whatever cash upgrades are owned.
+            Assert.True(TestScene.Empire.BuyCashUpgrade(1));
+            PlayerLoop.Frame(0.5f);
+            AssertHighlighted("UpgradeButton", 1, false);
+            TestScene.Empire.Seed = 10;
+            PlayerLoop.Frame(0.5f);
+            AssertHighlighted("UpgradeButton", 1, true);
         }
 
         [Fact]

@@ -20,19 +20,11 @@ namespace Game.Tests
         /// Quits, which saves, and starts again in the same data folder, as a second run of the
         /// Player does.
         /// </summary>
-        private static void Restart(bool withScreens)
+        private static void Restart()
         {
             PlayerLoop.Quit();
             PlayerLoop.Reset();
-            if (withScreens)
-            {
-                TestScene.CreateMainScene();
-            }
-            else
-            {
-                TestScene.CreateSystem();
-                PlayerLoop.Frame();
-            }
+            TestScene.CreateMainScene();
         }
 
         [Fact]
@@ -53,17 +45,26 @@ namespace Game.Tests
             TestScene.CreateSystem();
             PlayerLoop.Frame();
             BusinessEmpire empire = TestScene.Empire;
-            empire.Cash = 300000;
+            empire.Cash = 400000;
+            empire.Seed = 200;
             Assert.True(empire.BuyCashUpgrade(1));
-            Assert.True(empire.BuyManager(2, true));
+            Assert.True(empire.BuySeedsUpgrade(2, true));
+            Assert.True(empire.BuyManager(3, true));
+            Assert.True(empire.BuyManager(16, true));
             empire.Buy(BusinessType.GROW_POT, 24);
+            empire.Buy(BusinessType.ROLL_JOINTS, 10);
             empire.GiveAdReward();
+            empire.Activate(BusinessType.ROLL_JOINTS); // a manual 3 s cycle runs at the save
             TestScene.User.Diamonds = 12;
             TestScene.User.Gender = true;
             TestScene.User.MainTutorialStep = MainTutorialStep.Rock;
             double savedCash = empire.Cash;
 
-            Restart(false);
+            // A phone saves when the game goes to the background, and may end it there.
+            PlayerLoop.Pause(true);
+            PlayerLoop.Reset();
+            TestScene.CreateSystem();
+            PlayerLoop.Frame();
 
             empire = TestScene.Empire;
             Assert.Equal(12, TestScene.User.Diamonds);
@@ -71,12 +72,19 @@ namespace Game.Tests
             Assert.Equal(MainTutorialStep.Rock, TestScene.User.MainTutorialStep);
             Assert.Equal(25, empire.GetBusinessLevel(BusinessType.GROW_POT));
             Assert.True(empire.HasCashUpgrade(1));
-            Assert.True(empire.Businesses[BusinessType.ROLL_JOINTS].HasManager);
+            Assert.True(empire.HasSeedUpgrade(2));
+            Assert.True(empire.Businesses[BusinessType.BAKERY].HasManager);
+            Assert.True(empire.HasManager(16));
             Assert.Equal(1, empire.WatchedAdCount);
-            Assert.True(empire.Cash >= savedCash);
             // Upgrade 1 triples the pots; their first unlock at 25 doubles their speed.
             Assert.Equal(3, empire.Businesses[BusinessType.GROW_POT].ProfitMultiplier);
             Assert.Equal(2, empire.Businesses[BusinessType.GROW_POT].SpeedMultiplier);
+
+            Business joints = empire.getBusiness(BusinessType.ROLL_JOINTS);
+            long cycleEnd = joints.LastActivated.Ticks + joints.getInterval();
+            joints.Update(cycleEnd + 1, 1); // an update just after the cycle ends
+            // Ten joints at 60, tripled by seed upgrade 2 and doubled by the ad.
+            Assert.Equal(savedCash + 3600, empire.Cash);
         }
 
         [Fact]
@@ -90,12 +98,12 @@ namespace Game.Tests
             TestScene.Empire.getBusiness(BusinessType.GROW_POT).LastActivated = hourAgo;
             TestScene.Empire.data.LastCollectionTime = hourAgo;
 
-            Restart(true);
-            PlayerLoop.Frame();
+            Restart();
+            double secondsAway = (DateTime.Now - hourAgo).TotalSeconds;
 
-            // An hour of 0.6 second cycles at 1 each.
+            // An hour, and the restart's own time, of 0.6 second cycles at 1 each.
             double cash = TestScene.Empire.Cash;
-            Assert.InRange(cash, 5990, 6000);
+            Assert.InRange(cash, 6000, secondsAway / 0.6);
             string unit;
             Assert.Equal("$" + LargeNumberHelper.toString(cash, out unit), TestScene.Text("CashText").text);
             Assert.Contains("01h", TestScene.Text("TimeAway").text);

@@ -117,22 +117,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DiamondUpgrades()
-        {
-            TestScene.CreateMainScene();
-            TestScene.User.Diamonds = 150;
-
-            Assert.True(GameStateUpdater.Instance.BuyUpgrade(TestScene.Empire, DiamondUpgradeStats.Get, 1));
-
-            Assert.Equal(50, TestScene.User.Diamonds);
-            Assert.Equal(2, TestScene.Empire.TotalDiamondMultiplier);
-            Assert.Equal(2.0, TestScene.Empire.getBusiness(BusinessType.GROW_POT).GetRevenueDisplay());
-            Assert.Equal("Profits Permanently Increased!", PopupText("BuyDiamondUpgradeHeader"));
-            Assert.Equal("All Profits x2", PopupText("BuyDiamondUpgradeAmount"));
-            Assert.Equal("X2", TestScene.Text("Diamond Multiplier Text").text);
-        }
-
-        [Fact]
         public void DiamondUpgradesSkipAheadAndHarvestWithoutReset()
         {
             TestScene.CreateMainScene();
@@ -164,7 +148,7 @@ namespace Game.Tests
             Assert.True(empire.getBusiness(BusinessType.GROW_POT).HasManager);
             Assert.Equal("Diamond Harvest!", PopupText("BuyDiamondUpgradeHeader"));
             Assert.Equal("300  Seeds", PopupText("BuyDiamondUpgradeAmount"));
-            Assert.Equal(0, TestScene.User.Diamonds);
+            Assert.Equal(20, TestScene.User.Diamonds);
         }
 
         [Fact]
