@@ -146,7 +146,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OnePurchaseCrossesSeveralUnlocksAndTheEmpireWideOneWaitsForTheLowest()
+        public async Task OnePurchaseCrossesSeveralUnlocksAndTheEmpireWideOneWaitsForTheLowest()
         {
             TestScene.CreateMainScene();
             BusinessEmpire empire = TestScene.Empire;
@@ -179,7 +179,8 @@ namespace Game.Tests
             empire.Initialize();
             double allProfit = empire.AllProfitMultiplier;
             empire.Cash = 1e300;
-            Assert.True(Task.Run(() => empire.Buy(BusinessType.GROW_POT, 1)).Wait(TimeSpan.FromSeconds(10)));
+            Task buy = Task.Run(() => empire.Buy(BusinessType.GROW_POT, 1));
+            Assert.Same(buy, await Task.WhenAny(buy, Task.Delay(TimeSpan.FromSeconds(10))));
             Assert.Equal(allProfit * 10, empire.AllProfitMultiplier);
         }
     }
