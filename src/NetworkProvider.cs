@@ -75,13 +75,15 @@ namespace GalneZa.Pebble.Client {
         }
 
         /// <summary>
-        /// Callbacks are replaced before the old connection shuts down, so a close raised by that
-        /// shutdown reaches the new failure callback.
+        /// The old connection is unhooked before it shuts down, so its close does not reach the
+        /// new attempt's failure callback.
         /// </summary>
         internal void ConnectToServer(ConnectionSuccess success, ConnectionFailure failure) {
             lastSuccess = success;
             lastFailure = failure;
             if (connection != null) {
+                connection.ConnectionOpen -= connection_ConnectionOpen;
+                connection.ConnectionClosed -= connection_ConnectionClosed;
                 connection.Shutdown();
             }
             // Uses the host and port from SetAddress; the XOR wrapper encodes the traffic.

@@ -329,9 +329,9 @@ namespace GalneZa.Pebble.Client
 			int mostExpensiveUpgradeAvailableToPurchase = 0;
 			BaseUpgradeStats stats = CashUpgradeStats.Get;
 			// The search starts one past the position of the highest cash upgrade already owned;
-			// IndexOf returns -1 when none is owned, so Math.Max clamps it to 0 and the loop then
-			// begins at index 1, never checking the first listed upgrade. Example: owned ID sits
-			// at position 4, so the scan starts at position 5.
+			// with none owned that is id 0, the NONE row at position 0, so the scan starts at the
+			// first real upgrade. Example: owned ID sits at position 4, so the scan starts at
+			// position 5.
 			int index = Math.Max (0, stats.GetIDs ().IndexOf (empire.GetMaxCashUpgradeID ())) + 1;
 			// IDs are walked in list order and the loop stops at the first one the player cannot
 			// afford, so the result is the last affordable upgrade in an unbroken run, not the
@@ -352,8 +352,8 @@ namespace GalneZa.Pebble.Client
 			BusinessEmpire empire = GameStateUpdater.Instance.StarterEmpire;
 			int mostExpensiveUpgradeAvailableToPurchase = 0;
 			BaseUpgradeStats stats = AngelUpgradeStats.Get;
-			// The scan starts one past the highest seed upgrade already owned; with none owned the
-			// -1 is clamped to 0, so the scan begins at index 1.
+			// The scan starts one past the highest seed upgrade already owned; with none owned that
+			// is the NONE row at index 0, so the scan begins at index 1.
 			int index = Math.Max (0, stats.GetIDs ().IndexOf (empire.GetMaxSeedUpgradeID ())) + 1;
 			for (int i = index; i < stats.GetIDs ().Count; i++) {
 				int upgradeID = stats.GetIDs () [i];
@@ -706,6 +706,7 @@ namespace GalneZa.Pebble.Client
 
 			SetStateOfObject (harvestScreen, false);
 			SetStateOfObject (harvestSeedsPopUp, false);
+			currentScreen = ScreenEnum.MAIN_SCREEN;
 		}
 		
 		public void PrestigeSeedPopUpState (bool state) {

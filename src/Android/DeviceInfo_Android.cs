@@ -79,7 +79,7 @@ namespace GalneZa.Pebble.Client.Android
         // instance. A Java exception here reaches the caller.
         using (var pluginClass = new AndroidJavaClass("com.ixrarex.potprofit.unityplugin.DeviceInfoPlugin"))
 		{
-			return pluginClass.Call<int>("getSystemVolume");
+			return pluginClass.CallStatic<int>("getSystemVolume");
 		}
 	}
 

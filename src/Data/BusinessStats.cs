@@ -1,6 +1,7 @@
 using GalneZa.Pebble.GameServerNotifications.Messages;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace GalneZa.Pebble.Client.Data
@@ -99,21 +100,21 @@ namespace GalneZa.Pebble.Client.Data
             switch (col)
             {
                 case Col.INITIAL_COST:
-                    // Parsing follows the current culture's number format. A non-numeric cell
-                    // throws and aborts the rest of the load.
-                    initialCost[type] = Double.Parse(value);
+                    // The file's numbers use a decimal point whatever the device's culture. A
+                    // non-numeric cell throws and aborts the rest of the load.
+                    initialCost[type] = Double.Parse(value, CultureInfo.InvariantCulture);
                     break;
                 case Col.GROWTH:
-                    growth[type] = Double.Parse(value);
+                    growth[type] = Double.Parse(value, CultureInfo.InvariantCulture);
                     break;
                 case Col.TIME:
-                    double seconds = Double.Parse(value);
+                    double seconds = Double.Parse(value, CultureInfo.InvariantCulture);
                     // Values are stored as TimeSpan ticks of 100 ns each, so 0.5 seconds becomes
                     // 5,000,000 ticks.
                     ticks[type] = TimeSpan.FromSeconds(seconds).Ticks;
                     break;
                 case Col.INITIAL_REVENUE:
-                    initialRevenue[type] = Double.Parse(value);
+                    initialRevenue[type] = Double.Parse(value, CultureInfo.InvariantCulture);
                     break;
             }
         }

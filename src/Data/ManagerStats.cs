@@ -2,6 +2,7 @@ using GalneZa.Pebble.GameServerNotifications.Messages;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using UnityEngine;
 
 using Object = UnityEngine.Object;
@@ -227,9 +228,9 @@ namespace GalneZa.Pebble.Client.Data
 
                     break;
                 case Col.COST:
-                    // Current culture number format applies, and a non-numeric cost throws and
-                    // aborts the load.
-                    costs[id] = Double.Parse(value);
+                    // The file's numbers use a decimal point whatever the device's culture, and a
+                    // non-numeric cost throws and aborts the load.
+                    costs[id] = Double.Parse(value, CultureInfo.InvariantCulture);
                     break;
                 case Col.NAME:
                     name[id] = value;

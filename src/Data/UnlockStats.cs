@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using GalneZa.Pebble.GameServerNotifications.Messages;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -150,7 +151,7 @@ namespace GalneZa.Pebble.Client.Data{
                     counts[id] = int.Parse(value);
                     break;
                 case Col.MULTIPLIER:
-                    multipliers[id] = double.Parse(value);
+                    multipliers[id] = double.Parse(value, CultureInfo.InvariantCulture);
                     break;
                 case Col.BONUS_TYPE:
                     if (Enum.IsDefined(typeof(UnlockStats.BonusType), value))

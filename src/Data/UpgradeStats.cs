@@ -2,6 +2,7 @@ using GalneZa.Pebble.GameServerNotifications.Messages;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using UnityEngine;
 
 namespace GalneZa.Pebble.Client.Data
@@ -59,8 +60,8 @@ namespace GalneZa.Pebble.Client.Data
                     upgradeTypes[id] = UpgradeType.NONE;
                     Debug.LogWarning("Couldn't parse UpgradeType: " + tokens[1]);
                 }
-                values[id] = Double.Parse(tokens[2]);
-                costs[id] = Double.Parse(tokens[3]);
+                values[id] = Double.Parse(tokens[2], CultureInfo.InvariantCulture);
+                costs[id] = Double.Parse(tokens[3], CultureInfo.InvariantCulture);
                 names[id] = tokens[4];
             }
 

@@ -640,8 +640,8 @@ namespace GalneZa.Pebble.Client.State {
         public bool HasResourcesForManager(int managerID) {
             double cost = ManagerStats.getCost(managerID);
             BusinessResourceType type = ManagerStats.getCostType(managerID);
-            // The indexer throws if the cost resource has never been stored.
-            double have = Resources[type];
+            // A cost resource that was never stored counts as none.
+            double have = Resources.ContainsKey(type) ? Resources[type] : 0;
             return have >= cost;
         }
 
@@ -649,7 +649,7 @@ namespace GalneZa.Pebble.Client.State {
             if (HasManager(managerID)) { return false; }
             double cost = ManagerStats.getCost(managerID);
             BusinessResourceType costType = ManagerStats.getCostType(managerID);
-            double have = Resources[costType];
+            double have = Resources.ContainsKey(costType) ? Resources[costType] : 0;
             if (cost > have) { return false; }
 
             // A seed cost above 1% of current seeds needs confirmation first. The popup calls back
@@ -903,14 +903,14 @@ namespace GalneZa.Pebble.Client.State {
 
         /* Convert cash to seeds */
         public double Prestige(bool withDiamonds) {
-            // These two reads are not used further. The indexer throws if either key is absent.
-            double currentAvailableSeeds = Resources[BusinessResourceType.SPENT_SEED];
-            double currentAvailablePrestiges = Resources[BusinessResourceType.PRESTIGED_CASH];
+            // These two reads are not used further. An absent key reads as 0.
+            double currentAvailableSeeds = SpentSeed;
+            double currentAvailablePrestiges = PrestigedCash;
 
             double availableSeeds = PrestigeStats.CalculateAvailableSeeds(this);
             // Seeds are added straight to the map, so the Seed setter's spent-seed tracking is
             // bypassed.
-            Resources[BusinessResourceType.SEED] += availableSeeds;
+            Resources[BusinessResourceType.SEED] = Seed + availableSeeds;
 
             // A diamond prestige grants seeds without resetting anything.
             if (!withDiamonds) {

@@ -139,8 +139,8 @@ namespace GalneZa.Pebble.Client.State
                 upgradeType.Cost = (int)cost;
 
                 // log if they got resources in this upgrade
-                double cashDiff = cashInFirstEmpire - empire.Cash;
-                double seedsDiff = seedsInFirstEmpire - empire.Seed;
+                double cashDiff = empire.Cash - cashInFirstEmpire;
+                double seedsDiff = empire.Seed - seedsInFirstEmpire;
                 if( cashDiff > 0 )
                 {
                     upgradeType.ResourceGained = cashDiff;

@@ -153,6 +153,8 @@ namespace GalneZa.Pebble.Client.UI
 			startWidth = imgTimerFill.rectTransform.rect.width;
 			imgTimerRight = imgTimerFill.rectTransform.rect.xMax;
 			
+			// The opposite of the level's state, so that the first UpdateView applies its layout.
+			viewState = Empire.GetBusinessLevel(BusinessType) > 0 ? BusinessViewState.UNBOUGHT : BusinessViewState.BOUGHT;
 			UpdateView();
 		}
 
@@ -212,8 +214,7 @@ namespace GalneZa.Pebble.Client.UI
 		{
 			// Change the current image depending on the business type
 			int currBusinessLevel = Empire.GetBusinessLevel(BusinessType);
-			// viewState starts as UNBOUGHT (the enum default) while the owned-only children may
-			// still be active, so a level-0 business is not reset by this check alone.
+			// Init sets viewState against the level, so the first call applies the layout.
 			if (currBusinessLevel > 0 && getViewState() == BusinessViewState.UNBOUGHT) {
 				this.setViewState (BusinessViewState.BOUGHT);
 			} else if (currBusinessLevel == 0 && getViewState() != BusinessViewState.UNBOUGHT) {

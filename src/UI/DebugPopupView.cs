@@ -27,6 +27,9 @@ namespace GalneZa.Pebble.Client.UI {
 		public void OnYesPressed()
 		{
 			string cashAmtStr = cashInputField.text;
+			string diamondAmtStr = diamondInputField.text;
+			// Diamond text that is not an integer throws here, before cash is added.
+			int diamondAmt = string.IsNullOrEmpty (diamondAmtStr) ? 0 : Convert.ToInt32(diamondAmtStr);
 			if(!string.IsNullOrEmpty(cashAmtStr))
 			{
 				// Thousands separators are not allowed, so "1,000" throws. Text that does not
@@ -34,11 +37,9 @@ namespace GalneZa.Pebble.Client.UI {
 				GameStateUpdater.Instance.StarterEmpire.Cash += double.Parse(cashAmtStr, NumberStyles.AllowExponent | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign);
 			}
 
-			string diamondAmtStr = diamondInputField.text;
 			if (!string.IsNullOrEmpty (diamondAmtStr)) 
 			{
-				// Text that is not an integer throws after cash has already been added.
-				GameStateUpdater.Instance.User.Diamonds += Convert.ToInt32(diamondAmtStr);
+				GameStateUpdater.Instance.User.Diamonds += diamondAmt;
 			}
 			ScreenManager.Instance.PopScreen();
 		}

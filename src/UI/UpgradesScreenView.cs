@@ -279,8 +279,8 @@ namespace GalneZa.Pebble.Client.UI
         }
 
         /// <summary>
-        /// Appends the smallest id greater than every id already shown, which keeps rows in
-        /// ascending order. It does nothing when no larger id exists.
+        /// Appends the smallest id greater than every id already shown that the first fill would
+        /// show, which keeps rows in ascending order. It does nothing when no such id exists.
         /// </summary>
         private void AddNewRow(BusinessEmpire empire, int tabIndex, BaseUpgradeStats stats)
         {
@@ -297,7 +297,7 @@ namespace GalneZa.Pebble.Client.UI
             int smallest = int.MaxValue;
             foreach (int id in stats.GetIDs())
             {
-                if (max < id && id < smallest)
+                if (max < id && id < smallest && stats.getUpgradeType(id) != UpgradeType.NONE && GameStateUpdater.Instance.IsUpgradeAvailable(empire, stats, id))
                 {
                     smallest = id;
                 }

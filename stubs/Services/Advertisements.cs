@@ -1,4 +1,5 @@
-// Stand-in for Unity's ad service (no ads here): every placement is ready and every ad finishes at once.
+// Stand-in for Unity's ad service (no ads here): every placement is ready and every ad ends at once,
+// finished unless a test sets another result.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -20,7 +21,10 @@ namespace UnityEngine.Advertisements
     {
         public static bool IsReady(string placementId) => true;
 
-        /// <summary>Reports ShowResult.Finished to the callback at once.</summary>
-        public static void Show(string placementId, ShowOptions options) => options?.resultCallback?.Invoke(ShowResult.Finished);
+        /// <summary>The result that Show reports; only a test sets another.</summary>
+        public static ShowResult Result { get; set; } = ShowResult.Finished;
+
+        /// <summary>Reports Result to the callback at once.</summary>
+        public static void Show(string placementId, ShowOptions options) => options?.resultCallback?.Invoke(Result);
     }
 }

@@ -64,6 +64,11 @@ namespace Game.Tests
             BusinessEmpire empire = TestScene.Empire;
             Text label = TestScene.Text("Business Panel/BackgroundTop/BuyMultiplierButton/Text");
             Assert.Equal("1x", label.text);
+            // No joints yet: the joint row shows its unowned layout until the first is bought.
+            BusinessView joints = TestScene.BusinessView(BusinessType.ROLL_JOINTS);
+            GameObject jointCost = joints.transform.Find("BuyPanel/BuyButton/CostText").gameObject;
+            Assert.False(jointCost.activeSelf);
+            Assert.True(joints.transform.Find("BuyPanel/BuyButton/OriginalCost").gameObject.activeSelf);
 
             ClickMultiplier(1);
             TestScene.Frames(1);
@@ -96,6 +101,9 @@ namespace Game.Tests
             view.Buy();
             Assert.Equal(BusinessStats.MAX_BUSINESS_LEVEL, empire.GetBusinessLevel(BusinessType.GROW_POT));
             Assert.Equal(1e300, empire.Cash);
+            joints.Buy();
+            TestScene.Frames(1);
+            Assert.True(jointCost.activeSelf);
         }
 
         [Fact]

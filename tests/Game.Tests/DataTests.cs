@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using GalneZa.Pebble.Client.Data;
 using GalneZa.Pebble.GameServerNotifications.Messages;
 using Xunit;
@@ -75,6 +77,30 @@ namespace Game.Tests
 
             Assert.Equal(3, DiamondUpgradeStats.Get.GetNextAllProfitMultiplier(2));
             Assert.Equal(5, DiamondUpgradeStats.Get.GetNextAllProfitMultiplier(5));
+        }
+
+        [Fact]
+        public void DataFilesReadADecimalPointOnADeviceWithADecimalComma()
+        {
+            FieldInfo businessStats = typeof(BusinessStats).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                businessStats.SetValue(null, null); // read the file again, on this device
+                Assert.Equal(1.07, BusinessStats.getGrowth(BusinessType.GROW_POT));
+                Assert.Equal(TimeSpan.FromSeconds(0.6).Ticks, BusinessStats.getTime(BusinessType.GROW_POT));
+                UnlockStats unlocks = new UnlockStats(TestFile("decimal-unlocks", "ID\tCOUNT\tMULTIPLIER", "0\t25\t1.5"));
+                Assert.Equal(1.5, unlocks.getMultiplier(0));
+                TestUpgradeStats upgrades = new TestUpgradeStats(TestFile("decimal-upgrades", "ID\tTYPE\tVALUE\tCOST\tNAME", "1\tALL_PROFIT\t1.5\t2.5\tHalf"));
+                Assert.Equal(1.5, upgrades.getValue(1));
+                Assert.Equal(2.5, upgrades.getCost(1));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                businessStats.SetValue(null, null);
+            }
         }
 
         [Fact]

@@ -82,6 +82,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASaveWithOnlyCashRefusesSeedManagersAndHarvests()
+        {
+            TestScene.CreateSystem();
+            SaveData save = ClientNetworkStateConverter.getSaveData(GameStateUpdater.Instance);
+            save.BusinessEmpires.Starter.BasicData.Resources.Clear();
+            save.BusinessEmpires.Starter.BasicData.Resources[BusinessResourceType.CASH] = 4e15;
+            GameState loaded = new GameState();
+            ClientNetworkStateConverter.loadSaveState(loaded, save);
+            BusinessEmpire empire = loaded.StarterEmpire;
+
+            Assert.False(empire.HasResourcesForManager(14));
+            Assert.False(empire.BuyManager(14, false));
+            Assert.Equal(300, empire.Prestige(false));
+            Assert.Equal(300, empire.Seed);
+        }
+
+        [Fact]
         public void SeedsToHarvestFollowLifetimeCashLessCollectedSeeds()
         {
             Assert.Equal(200, PrestigeStats.CalculateAvailableSeeds(4e15, 100));

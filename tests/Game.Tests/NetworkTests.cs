@@ -57,6 +57,8 @@ namespace Game.Tests
             NetworkProvider provider = new NetworkProvider();
             NetworkProviderTest component = null;
             ManualResetEventSlim opened = new ManualResetEventSlim();
+            ManualResetEventSlim reopened = new ManualResetEventSlim();
+            bool failed = false;
             try
             {
                 provider.SetAddress("127.0.0.1:" + server.Start(0));
@@ -64,6 +66,10 @@ namespace Game.Tests
                 provider.SendMessage(new ABTestGroups());
 
                 Assert.True(WaitFor(() => opened.IsSet && Logged("ABTestGroups")));
+                // A new connect closes the old connection, which is no failure of the new one.
+                provider.ConnectToServer(reopened.Set, () => failed = true);
+                Assert.True(WaitFor(() => reopened.IsSet));
+                Assert.False(failed);
 
                 component = new GameObject("Network Test").AddComponent<NetworkProviderTest>();
                 TestScene.Frames(1);
@@ -152,6 +158,22 @@ namespace Game.Tests
             ClientNetworkStateConverter.loadSaveState(again, ClientNetworkStateConverter.getSaveData(loaded));
             Assert.Equal(0, again.StarterEmpire.getBusiness(BusinessType.BAKERY).FreeCount);
             Assert.Equal(2, again.StarterEmpire.GetBusinessLevel(BusinessType.BAKERY));
+
+            // A summer login in a zone with summer time goes out as the milliseconds of its instant.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            try
+            {
+                Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+                TimeZoneInfo.ClearCachedData();
+                state.User.info.LastLoginTime = new DateTime(2026, 7, 1, 12, 0, 0, DateTimeKind.Local);
+                long sent = ClientNetworkStateConverter.getSaveData(state).UserInfo.Info.BasicInfo.UserLastActive;
+                Assert.Equal(new DateTimeOffset(2026, 7, 1, 10, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds(), sent);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]

@@ -93,7 +93,8 @@ namespace Game.Tests
         {
             TestScene.CreateMainScene();
             BusinessEmpire empire = TestScene.Empire;
-            empire.Seed = 1000;
+            empire.Seed = 101000;
+            Assert.True(empire.BuySeedsUpgrade(5, true)); // owned already: no row for it, not even as a replacement
             UpgradesScreenView view = OpenUpgrades();
             view.ShowTab(UpgradesScreenView.SEEDS_TAB);
             Transform rows = Rows(view, "Seeds");
@@ -111,9 +112,10 @@ namespace Game.Tests
             Assert.Equal(890, empire.Seed);
             Assert.Null(rows.Find("1"));
             Assert.Null(rows.Find("2"));
+            Assert.Null(rows.Find("5"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<SeedSpendPopupView>());
-            // Heirloom Pots x3, raised by 890 seeds at 2% each.
-            Assert.Equal(3 * (1 + 890 * 0.02), empire.getBusiness(BusinessType.GROW_POT).GetRevenueDisplay(), 9);
+            // Heirloom Pots x3 and Seed Fortune x5, raised by 890 seeds at 2% each.
+            Assert.Equal(5 * 3 * (1 + 890 * 0.02), empire.getBusiness(BusinessType.GROW_POT).GetRevenueDisplay(), 9);
         }
 
         [Fact]

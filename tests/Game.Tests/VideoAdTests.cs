@@ -4,6 +4,7 @@ using GalneZa.Pebble.Client.Assets.Code.UI;
 using GalneZa.Pebble.Client.State;
 using GalneZa.Pebble.GameServerNotifications.Messages;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
@@ -68,6 +69,27 @@ namespace Game.Tests
             empire.data.LastAdResetTime = DateTime.Now.AddMonths(-1);
             TestScene.Frames(1);
             Assert.Equal(0, empire.WatchedAdCount);
+        }
+
+        [Fact]
+        public void AFailedAdGoesBackToTheOfferWithoutAReward()
+        {
+            VideoAdPopupView view = OpenPopup(TestScene.CreateMainScene());
+            Advertisement.Result = ShowResult.Failed;
+            try
+            {
+                view.OnDoneButtonPressed();
+            }
+            finally
+            {
+                Advertisement.Result = ShowResult.Finished;
+            }
+
+            Assert.Equal(0, TestScene.Empire.WatchedAdCount);
+            Assert.False(view.transform.Find("LoadingUI").gameObject.activeSelf);
+            Assert.True(view.transform.Find("BoostStartUI/DoneButton").GetComponent<Button>().interactable);
+            view.OnDoneButtonPressed();
+            Assert.Equal(1, TestScene.Empire.WatchedAdCount);
         }
 
         [Fact]

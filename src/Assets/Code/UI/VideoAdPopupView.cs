@@ -174,9 +174,10 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
                     empire.GiveAdReward();
                     SetState(ViewState.REWARD_INFO);
                     break;
-                // Failed leaves the view in LOADING with the button disabled.
+                // Failed goes back to INFO, so the player can try again or close.
                 case ShowResult.Failed:
                     Debug.LogError("The ad failed to be shown.");
+                    SetState(ViewState.INFO);
                     break;
             }
 
