@@ -42,7 +42,7 @@ namespace GalneZa.Pebble.Client
 
         /// <summary>
         /// A new user with a starter empire holding every business and one pot bought, not started.
-        /// The resource keys are set because Prestige and the managers' cost checks index them.
+        /// The resource keys start at 0.
         /// </summary>
         private static void StartNewGame(GameState state)
         {

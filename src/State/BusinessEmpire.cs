@@ -649,8 +649,7 @@ namespace GalneZa.Pebble.Client.State {
             if (HasManager(managerID)) { return false; }
             double cost = ManagerStats.getCost(managerID);
             BusinessResourceType costType = ManagerStats.getCostType(managerID);
-            double have = Resources.ContainsKey(costType) ? Resources[costType] : 0;
-            if (cost > have) { return false; }
+            if (!HasResourcesForManager(managerID)) { return false; }
 
             // A seed cost above 1% of current seeds needs confirmation first. The popup calls back
             // with confirmationPopup set. Without a ScreenManager the purchase goes ahead

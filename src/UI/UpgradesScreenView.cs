@@ -259,11 +259,7 @@ namespace GalneZa.Pebble.Client.UI
 
             foreach (int id in stats.GetIDs())
             {
-                UpgradeType type = stats.getUpgradeType(id);
-                if (type.Equals(UpgradeType.NONE)) continue;
-
-                // Check to see if this setting has been purchased already.
-                if (!GameStateUpdater.Instance.IsUpgradeAvailable(empire, stats, id)) continue;
+                if (!IsListed(empire, stats, id)) continue;
 
                 // Create a row for a given ID.
                 GameObject instance = CreateRow(empire, tabIndex, stats, id);
@@ -297,7 +293,7 @@ namespace GalneZa.Pebble.Client.UI
             int smallest = int.MaxValue;
             foreach (int id in stats.GetIDs())
             {
-                if (max < id && id < smallest && stats.getUpgradeType(id) != UpgradeType.NONE && GameStateUpdater.Instance.IsUpgradeAvailable(empire, stats, id))
+                if (max < id && id < smallest && IsListed(empire, stats, id))
                 {
                     smallest = id;
                 }
@@ -309,6 +305,14 @@ namespace GalneZa.Pebble.Client.UI
             GameObject instance = CreateRow(empire, tabIndex, stats, smallest);
             RectTransform rect = (RectTransform)instance.transform;
             rect.SetParent(contentRowTransform, false);
+        }
+
+        /// <summary>
+        /// A row is listed for an upgrade with a type that has not been purchased already.
+        /// </summary>
+        private static bool IsListed(BusinessEmpire empire, BaseUpgradeStats stats, int id)
+        {
+            return !stats.getUpgradeType(id).Equals(UpgradeType.NONE) && GameStateUpdater.Instance.IsUpgradeAvailable(empire, stats, id);
         }
 
         /// Returns a GameObject that represents an upgrade row.
