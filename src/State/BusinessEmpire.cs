@@ -252,6 +252,8 @@ namespace GalneZa.Pebble.Client.State {
 
         /* Set up the businesses and the multipliers; unlocks bought from now on show their popup */
         public void Initialize() {
+            // Each business's Initialize reads the speed through getInterval, so the multipliers
+            // start from 1 here, before InitializeMultipliers applies the upgrades.
             AllProfitMultiplier = 1;
             AllSpeedMultiplier = 1;
             foreach (Business business in Businesses.Values) {
