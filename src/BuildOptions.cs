@@ -2,14 +2,27 @@ namespace GalneZa.Pebble.Client
 {
     internal class BuildOptions
     {
-        public static BuildMode BUILD_MODE;
+        private static BuildMode buildMode;
 
         /// <summary>
-        /// The static constructor runs before the first access to any static member, including a
-        /// write to BUILD_MODE. The switch therefore sees whatever value BUILD_MODE holds at that
-        /// moment.
+        /// Setting the build mode applies its server and dev tool settings.
         /// </summary>
+        public static BuildMode BUILD_MODE
+        {
+            get { return buildMode; }
+            set
+            {
+                buildMode = value;
+                ApplyBuildMode();
+            }
+        }
+
         static BuildOptions()
+        {
+            ApplyBuildMode();
+        }
+
+        private static void ApplyBuildMode()
         {
             UseBundleIdForSkus = true;
 

@@ -34,7 +34,7 @@ namespace GalneZa.Pebble.Client.UI {
 			{
 				// Thousands separators are not allowed, so "1,000" throws. Text that does not
 				// parse throws before any change, and the diamond field is then left alone too.
-				GameStateUpdater.Instance.StarterEmpire.Cash += double.Parse(cashAmtStr, NumberStyles.AllowExponent | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign);
+				GameStateUpdater.Instance.StarterEmpire.Cash += double.Parse(cashAmtStr, NumberStyles.AllowExponent | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture);
 			}
 
 			if (!string.IsNullOrEmpty (diamondAmtStr)) 

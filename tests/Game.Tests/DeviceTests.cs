@@ -66,6 +66,19 @@ namespace Game.Tests
             Assert.False(BuildOptions.DevToolsEnabled);
             Assert.False(debugMode.FPS.activeSelf);
             Assert.False(debugMode.DebugMenu.activeSelf);
+            try
+            {
+                // A build mode set at startup applies its settings.
+                BuildOptions.BUILD_MODE = BuildOptions.BuildMode.Live_Dev;
+                overlays.SetActive(false);
+                overlays.SetActive(true);
+                Assert.True(debugMode.FPS.activeSelf);
+                Assert.Equal(BuildOptions.ServerType.LIVE, BuildOptions.Server);
+            }
+            finally
+            {
+                BuildOptions.BUILD_MODE = BuildOptions.BuildMode.Live_Release;
+            }
 
             RawImage background = TestScene.Add<RawImage>(null, "Background");
             background.texture = new Texture(256, 128);
