@@ -119,7 +119,7 @@ namespace GalneZa.Pebble.Client
 			// Screens tagged "Screen" that are active at Start form the base of the stack.
 			// PopScreen treats a single remaining entry as the main screen and offers to quit
 			// instead of popping it.
-			foreach (GameObject screen in GameObject.FindGameObjectsWithTag("Screen")) {
+			foreach (GameObject screen in GameObject.FindGameObjectsWithTag(Constants.TAG_SCREEN)) {
 				screens.Add (screen);
 			}
 			
@@ -372,7 +372,7 @@ namespace GalneZa.Pebble.Client
 			// threshold is used instead of a seed comparison.
 			if (empire.Seed == 0) {
 				// Threshold is 1.111 × 10^15, i.e. 1,111,000,000,000,000 lifetime cash.
-				double minimumCostToSuggestPrestige = 1.111 * Math.Pow (10, 15);
+				double minimumCostToSuggestPrestige = 1.111 * Util.LargeNumberHelper.QUADRILLION;
 				return empire.LifetimeCash >= minimumCostToSuggestPrestige;
 			} else {
 				double seedsAvailable = Assets.Code.Data.PrestigeStats.CalculateAvailableSeeds (empire);
@@ -656,13 +656,13 @@ namespace GalneZa.Pebble.Client
 				harvestSeedsButton.interactable = false;
 			}
 			string denomination = string.Empty;
-			string totalSeeds = Util.LargeNumberHelper.toString (GameStateUpdater.Instance.StarterEmpire.Resources [BusinessResourceType.SEED], 1000000.0, true, out denomination);
+			string totalSeeds = Util.LargeNumberHelper.toString (GameStateUpdater.Instance.StarterEmpire.Resources [BusinessResourceType.SEED], Util.LargeNumberHelper.MILLION, true, out denomination);
 			harvestTotalSeedsText.text = totalSeeds;
 			harvestTotalSeedsDenomination.text = denomination;
 			// SeedPotencyBonus is passed as text into the percent format string.
 			harvestBonusText.text = Strings.Get ("PERCENT_FORMAT", GameStateUpdater.Instance.StarterEmpire.SeedPotencyBonus.ToString ());
 			
-			string toHarvest = Util.LargeNumberHelper.toString (availableSeeds, 1000000.0, true, out denomination);
+			string toHarvest = Util.LargeNumberHelper.toString (availableSeeds, Util.LargeNumberHelper.MILLION, true, out denomination);
 			harvestHarvestSeedsText.text = toHarvest;
 			harvestHarvestSeedsDenomination.text = denomination;
 
@@ -725,7 +725,7 @@ namespace GalneZa.Pebble.Client
 			double availableSeeds = Assets.Code.Data.PrestigeStats.CalculateAvailableSeeds (GameStateUpdater.Instance.StarterEmpire);
 			availableSeeds = Math.Floor (availableSeeds);
 			string denomination = string.Empty;
-			string display = Util.LargeNumberHelper.toString (availableSeeds, 1000000.0, true, out denomination);
+			string display = Util.LargeNumberHelper.toString (availableSeeds, Util.LargeNumberHelper.MILLION, true, out denomination);
 			if (string.IsNullOrEmpty(denomination)) {
 				harvestPopUpDescription.text = "You can collect " + display + " Seeds to diversify your bud and really increase profits!\nTo collect them, you will need to reset your businesses or use 30 Diamonds.";
 			} else {

@@ -149,17 +149,14 @@ namespace GalneZa.Pebble.Client.State {
         }
 
         public double SkipAheadByDays(int numDays) {
-            // 864000000000 ticks is one day (24 h × 60 × 60 × 10,000,000 ticks per second), so
-            // "Ms" in these names really means 100-nanosecond ticks, not milliseconds. For
-            // example, 3 days gives 2,592,000,000,000 ticks.
-            long totalMs = 864000000000L * numDays;
+            long totalTicks = TimeSpan.TicksPerDay * numDays;
             // The target time is shifted forward so businesses produce as if numDays had passed.
             // LastCollectionTime is not moved, so the next Update still measures from the real
             // last collection.
-            long now = DateTime.Now.Ticks + totalMs;
+            long now = DateTime.Now.Ticks + totalTicks;
             double oldCash = Cash;
             foreach (Business business in Businesses.Values) {
-                business.SkipAhead(now, totalMs);
+                business.SkipAhead(now, totalTicks);
             }
 
             return Cash - oldCash;

@@ -65,7 +65,7 @@ namespace GalneZa.Pebble.Client.UI {
 
 			User user = GameStateUpdater.Instance.User;
 			// Tutorial goes back to its first step, and the avatar popup is shown again below.
-			user.MainTutorialStep = 0;
+			user.MainTutorialStep = MainTutorialStep.CHOOSE_AVATAR;
 			user.ClearTutorialSteps ();
 
 

@@ -48,7 +48,7 @@ namespace GalneZa.Pebble.Client.UI
                 {
                     UpgradesScreenView upgradesView = Object.FindObjectOfType<UpgradesScreenView>();
                     if(upgradesView)
-                        upgradesView.ClearRow(empire, nItemID, 1, AngelUpgradeStats.Get);
+                        upgradesView.ClearRow(empire, nItemID, UpgradesScreenView.SEEDS_TAB, AngelUpgradeStats.Get);
                 }
             }
 

@@ -88,7 +88,7 @@ namespace GalneZa.Pebble.Client.UI
             string suffix;
             // Numbers of a million or more are shortened, with their word placed in suffix. Below
             // that, suffix is empty.
-            string costs = LargeNumberHelper.toString(stats.getCost(upgradeID), 1e6, true, out suffix);
+            string costs = LargeNumberHelper.toString(stats.getCost(upgradeID), LargeNumberHelper.MILLION, true, out suffix);
 
             if (stats is CashUpgradeStats)
             {
@@ -220,9 +220,8 @@ namespace GalneZa.Pebble.Client.UI
                     pref = PrefType.LastDiamondUpgradeViewed;
                 }
 
-                // PrefType.None is taken to equal 0, so rows with no matching stats type record
-                // nothing.
-                if (pref != 0)
+                // Rows with no matching stats type record nothing.
+                if (pref != PrefType.None)
                 {
                     int lastUpgradeViewed = PreferencesManager.GetInt(pref);
                     // Stores the highest upgrade ID seen while enabled, and only raises it, never

@@ -163,7 +163,7 @@ namespace GalneZa.Pebble.Client.UI
             {
                 switch (tabIndex)
                 {
-                    case 0:
+                    case CASH_TAB:
                         // Loops until BuyCashUpgrade returns false, so termination depends on that
                         // call eventually failing.
                         bool estimateHasWorked = true;
@@ -187,7 +187,7 @@ namespace GalneZa.Pebble.Client.UI
                         }
 
                         break;
-                    case 1: 
+                    case SEEDS_TAB:
                         estimateHasWorked = true;
                         while (estimateHasWorked == true)
                         {

@@ -130,19 +130,19 @@ namespace GalneZa.Pebble.Client.Util
 		/// </summary>
 		public static string toUpperCaseString(double value, out string numberName)
 		{
-			string result = toString(value, 1000000.0, out numberName);
+			string result = toString(value, MILLION, out numberName);
 			numberName = numberName.ToUpper(CultureInfo.InvariantCulture);
 			return result;
 		}
 
 		public static string toString(double value, out string numberName)
 		{
-			return toString(value, 1000000.0, out numberName);
+			return toString(value, MILLION, out numberName);
 		}
 
 		public static string toPlainString(double value)
 		{
-			return value.ToString("N0", CultureInfo.InvariantCulture);
+			return value.ToString(PLAIN_FORMATTER, CultureInfo.InvariantCulture);
 		}
 
 		public static string toString(double value, double hideNamesBelow, out string numberName)
@@ -155,15 +155,15 @@ namespace GalneZa.Pebble.Client.Util
 			// Values below the limit get no name and are shown in full, with group separators.
 			if (value < hideNamesBelow)
 			{
-				// 99.995 and above would round up to "100.00" under N2, so those values are shown
-				// without cents.
-				if (value < 99.995 && !hideCents)
+				// From HIDE_CENTS_VALUE up, the cents format would round to "100.00", so those values
+				// are shown without cents.
+				if (value < HIDE_CENTS_VALUE && !hideCents)
 				{
 					numberName = string.Empty;
-					return value.ToString("N2", CultureInfo.InvariantCulture);
+					return value.ToString(CENTS_FORMATTER, CultureInfo.InvariantCulture);
 				}
 				numberName = string.Empty;
-				return value.ToString("N0", CultureInfo.InvariantCulture);
+				return value.ToString(PLAIN_FORMATTER, CultureInfo.InvariantCulture);
 			}
 			// Rounds to six digits after the point in the current culture, then splits on 'E';
 			// parse uses the same culture, so the round trip holds. Example: 1234567 gives
@@ -197,7 +197,7 @@ namespace GalneZa.Pebble.Client.Util
 			numberName = LARGE_NUMBER_NAMES[nameIndex];
 			// Gives up to three digits either side of the point with trailing zeros dropped; 1.5
 			// shows as "1.5" and 45 shows as "45".
-			return mantissa.ToString("###.###", CultureInfo.InvariantCulture);
+			return mantissa.ToString(MANTISSA_FORMATTER, CultureInfo.InvariantCulture);
 		}
 	}
 }

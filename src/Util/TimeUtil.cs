@@ -7,9 +7,8 @@ namespace GalneZa.Pebble.Client.Util
 	{
 		public static long GetMsTime()
 		{
-			// One tick is 100 ns, so dividing by 10000 gives milliseconds. The value is local time
-			// counted from year 1.
-			return DateTime.Now.Ticks / 10000;
+			// The value is local time counted from year 1.
+			return DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
 		}
 	}
 }

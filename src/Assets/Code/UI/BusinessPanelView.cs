@@ -153,8 +153,8 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI {
 			ScreenManager sm = GameObject.FindObjectOfType<ScreenManager>();
 			GameObject o = sm.ShowUIPrefab(sm.upgradesScreenPrefab, true);
 			GalneZa.Pebble.Client.UI.UpgradesScreenView v = o.GetComponent<GalneZa.Pebble.Client.UI.UpgradesScreenView>();
-			// Tab 2 is the shop tab of the upgrades screen.
-			v.SetInitialTab(2);
+			// The shop is the upgrades screen's diamonds tab.
+			v.SetInitialTab(GalneZa.Pebble.Client.UI.UpgradesScreenView.DIAMONDS_TAB);
 		}
 
 		public void OnSetAvatar(int avatar) {

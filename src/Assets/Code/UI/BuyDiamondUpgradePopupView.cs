@@ -29,7 +29,7 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
 			Image imageIcon = transform.Find("BuyDiamondUpgradeImage").GetComponent<Image>();
 
 			string unit;
-			string valueStr = LargeNumberHelper.toString(amountGained, 1000000, true, out unit);
+			string valueStr = LargeNumberHelper.toString(amountGained, LargeNumberHelper.MILLION, true, out unit);
 			// Default text with a dollar sign; harvest and the multiplier replace it below.
 			textAmount.text = '$' + valueStr + " " + unit;
 
