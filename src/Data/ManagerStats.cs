@@ -169,7 +169,7 @@ namespace GalneZa.Pebble.Client.Data
             switch (col)
             {
                 case QuoteCol.MANAGER_QUOTE:
-                    managerQuote[(int)id] = value;
+                    managerQuote[id] = value;
                     break;
             }
         }

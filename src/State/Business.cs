@@ -185,7 +185,7 @@ namespace GalneZa.Pebble.Client.State
             double intervalMultiplier = this.empire.AllSpeedMultiplier * this.SpeedMultiplier;
             // Higher speed multipliers shorten the cycle. Truncation can reach 0, and
             // UpdateInternal then pays nothing.
-            return (long) ((double) BusinessStats.getTime(this.Type)/intervalMultiplier);
+            return (long) (BusinessStats.getTime(this.Type)/intervalMultiplier);
         }
 
         protected double GetRevenue()

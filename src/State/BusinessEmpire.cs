@@ -127,9 +127,7 @@ namespace GalneZa.Pebble.Client.State {
             if (LastCollectionTime == GalneZa.Pebble.Client.Constants.DEFAULT_GRUNT_DATETIME) {
                 msSinceLastCollection = 0;
             }
-            long totalMsTick = now - msSinceLastCollection;
             foreach (KeyValuePair<BusinessType, Business> kvp in Businesses) {
-                BusinessType type = kvp.Key;
                 Business business = kvp.Value;
                 if (business != null) {
                     business.Update(now, msSinceLastCollection);
@@ -901,10 +899,6 @@ namespace GalneZa.Pebble.Client.State {
 
         /* Convert cash to seeds */
         public double Prestige(bool withDiamonds) {
-            // These two reads are not used further. An absent key reads as 0.
-            double currentAvailableSeeds = SpentSeed;
-            double currentAvailablePrestiges = PrestigedCash;
-
             double availableSeeds = PrestigeStats.CalculateAvailableSeeds(this);
             // Seeds are added straight to the map, so the Seed setter's spent-seed tracking is
             // bypassed.

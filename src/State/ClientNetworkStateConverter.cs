@@ -17,7 +17,7 @@ namespace GalneZa.Pebble.Client.State
         public static SaveData getSaveData(GameState state)
         {
             // Write all the standard data.
-            SaveData data = new SaveData()
+            return new SaveData()
             {
                 UserInfo =
 				{
@@ -29,7 +29,6 @@ namespace GalneZa.Pebble.Client.State
 					Starter = getBusinessEmpireData(state.StarterEmpire)
 				}
             };
-            return data;
         }
 
         // ==========================================================================
@@ -58,9 +57,7 @@ namespace GalneZa.Pebble.Client.State
             // Load all of the Profit Upgrades from the saved state
             foreach( KeyValuePair<EmpireType, BusinessEmpireBootData> kvp in data.BusinessEmpireBootData )
             {
-                EmpireType et = kvp.Key;
-
-                if( et == EmpireType.STARTER )
+                if( kvp.Key == EmpireType.STARTER )
                 {
                     state.StarterEmpire.data.DiamondUpgradesBought.Clear();
                     state.StarterEmpire.data.DiamondUpgradesBought.AddAll( kvp.Value.DiamondUpgradesBought );
@@ -168,8 +165,7 @@ namespace GalneZa.Pebble.Client.State
 
         public static User getUser(UserSaveData userSaveData)
         {
-            User user = new User( userSaveData.Info, userSaveData.Extra );
-            return user;
+            return new User( userSaveData.Info, userSaveData.Extra );
         }
 
         public static UserInfo getUserInfo(User user)
@@ -183,8 +179,7 @@ namespace GalneZa.Pebble.Client.State
 
         public static UserExtra getUserExtra(User user)
         {
-            UserExtra data = user.extra;
-            return data;
+            return user.extra;
         }
 
         public static BusinessEmpireData getBusinessEmpireData(BusinessEmpire empire)
@@ -209,14 +204,12 @@ namespace GalneZa.Pebble.Client.State
 
         public static Business getBusiness(BusinessEmpire empire, BusinessType type, BusinessData data)
         {
-            Business business = new Business(empire, type, data);
-            return business;
+            return new Business(empire, type, data);
         }
 
         public static BusinessData getBusinessData(Business business)
         {
-            BusinessData data = business.data;
-            return data;
+            return business.data;
         }
 
     }

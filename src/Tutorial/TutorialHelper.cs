@@ -38,8 +38,7 @@ namespace GalneZa.Pebble.Client.Tutorial {
 			user.MainTutorialStep = nextStep;
 			// Sends the start stats for the new step before the screen for it is shown.
 			StartTutorialStep(nextStep);
-			ScreenManager screenMan = ScreenManager.Instance;
-			screenMan.showTutorialStep (nextStep);
+			ScreenManager.Instance.showTutorialStep (nextStep);
 		}
 
 		private void StartTutorialStep(MainTutorialStep nextStep) {

@@ -402,7 +402,6 @@ namespace GalneZa.Pebble.Client.UI
 				percDone = 1f;
 				
 				bubbleEffect.gameObject.SetActive(true);
-				AnimateUVs uvs = bubbleEffect.GetComponent<AnimateUVs>();
 			}
 			else
 			{
@@ -485,7 +484,7 @@ namespace GalneZa.Pebble.Client.UI
 		// Create a particle effect when the buy button is pressed
 		private void CreateLeafEffect()
 		{
-			GameObject effect = Instantiate (LeafEffectPrefab) as GameObject;
+			GameObject effect = Instantiate (LeafEffectPrefab);
 			effect.transform.SetParent (iconBorder.transform, false);
 			// The effect is removed after 3 seconds, so presses do not pile up objects.
 			Destroy (effect, 3f);

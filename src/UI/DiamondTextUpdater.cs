@@ -11,7 +11,6 @@ namespace GalneZa.Pebble.Client.UI
 
 		private void Start()
 		{
-			string name = base.name;
 			// Finds the first object in the scene with this object's name, which is not always
 			// this one.
 			textValue = GameObject.Find(name).GetComponent<Text>();
@@ -29,9 +28,7 @@ namespace GalneZa.Pebble.Client.UI
 					amount = GameStateUpdater.Instance.User.Diamonds;
 				}
 				
-				string text = textValue.text;
-				string prefix = LargeNumberHelper.toPlainString(amount);
-				textValue.text = prefix;
+				textValue.text = LargeNumberHelper.toPlainString(amount);
 			}
 		}
 	}

@@ -76,7 +76,7 @@ namespace GalneZa.Pebble.Client.UI
             btnTutorialButton = transform.Find("Upgrade Tutorial Button").GetComponent<Button>();
             imgTutorialButton = transform.Find("Upgrade Tutorial Button").GetComponent<Image>();
             imgTutorialCharacter = transform.Find("Upgrade Tutorial Button/Upgrade Tutorial Character").GetComponent<Image>();
-            imgTutorialArrow = transform.Find("Upgrade Tutorial Button/Upgrade Tutorial Arrow" + "/" + "tutorial_arrow").GetComponent<Image>();
+            imgTutorialArrow = transform.Find("Upgrade Tutorial Button/Upgrade Tutorial Arrow/tutorial_arrow").GetComponent<Image>();
             imgTutorialBubble = transform.Find("Upgrade Tutorial Button/Upgrade Tutorial Text Bubble").GetComponent<Image>();
             txtTutorialText = transform.Find("Upgrade Tutorial Button/Upgrade Tutorial Text Bubble/Upgrade Tutorial Text").GetComponent<Text>();
             // Needs the tutorial fields found just above, so it must stay after them.

@@ -18,8 +18,7 @@ namespace GalneZa.Pebble.Client.Assets.Code.Data
 			// Example: lifetime cash of 4E15 gives 150 × √4 = 300 seeds, and with 100 already
 			// collected the result is 200. The result is not rounded and goes negative once
 			// collected seeds exceed the formula.
-			double rVal = (150 * Math.Sqrt(scientificNotationCash)) - collectedSeeds;
-			return rVal;
+			return (150 * Math.Sqrt(scientificNotationCash)) - collectedSeeds;
 		}
 	}
 

@@ -56,7 +56,7 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
                           "UserID: " + GameStateUpdater.Instance.User.Id + "\n" +
                           "Platform: " + Application.platform + "\n" +
                           "Device OS Version: " + SystemInfo.operatingSystem + "\n" +
-                          "Local Time: " + getTimeString().ToString() + "\n" +
+                          "Local Time: " + getTimeString() + "\n" +
                           "--------------------\n";
 
             // The whole body is escaped after it is built, so the newlines and colons survive
@@ -76,7 +76,7 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
                           "UserID: " + GameStateUpdater.Instance.User.Id + "\n" +
                           "Platform: " + Application.platform + "\n" +
                           "Device OS Version: " + SystemInfo.operatingSystem + "\n" +
-                          "Local Time: " + getTimeString().ToString() + "\n" +
+                          "Local Time: " + getTimeString() + "\n" +
                           "--------------------\n";
 
             body = EscapeURL(body);

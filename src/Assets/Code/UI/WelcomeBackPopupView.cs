@@ -92,12 +92,12 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
 
             // Random.Range with ints excludes the maximum. An empty list makes this Range(0,0),
             // which returns 0, so the index throws.
-            short managerID = (short)validManagers[Random.Range(0, validManagers.Count)];
+            int managerID = validManagers[Random.Range(0, validManagers.Count)];
 
-            signature.text = "-" + ManagerStats.getManagersName((short)managerID);
-            flavorText.text = ManagerStats.getManagerQuote((short)managerID);
+            signature.text = "-" + ManagerStats.getManagersName(managerID);
+            flavorText.text = ManagerStats.getManagerQuote(managerID);
 
-            portraitBackground.sprite = DisplayDataUtil.GetManagerIcon((short)managerID);
+            portraitBackground.sprite = DisplayDataUtil.GetManagerIcon(managerID);
         }
 
         /// <summary>
