@@ -22,8 +22,8 @@ public class NetworkProviderTest : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        ABTestGroups towerSelect = new ABTestGroups();
-        Debug.Log(towerSelect.MessageNumber);
+        ABTestGroups abTestGroups = new ABTestGroups();
+        Debug.Log(abTestGroups.MessageNumber);
 
         // Start never awaits the connection, so the message is sent right after Start is called on
         // the connection.
@@ -32,7 +32,7 @@ public class NetworkProviderTest : MonoBehaviour
         NetworkProvider.ConnectionSuccess success = network_ConnectionSuccess;
         NetworkProvider.ConnectionFailure failure = network_ConnectionFailure;
         networkProvider.ConnectToServer(success, failure);
-        networkProvider.SendMessage(towerSelect);
+        networkProvider.SendMessage(abTestGroups);
     }
 
     // Update is called once per frame

@@ -119,18 +119,16 @@ namespace GalneZa.Pebble.Client.State {
         /* Update all businesses and collect any resources they have produced */
         public long Update() {
             long now = DateTime.Now.Ticks;
-            // Despite the name, this is a tick difference (100 ns units) and is passed as such to
-            // Business.Update.
-            long msSinceLastCollection = now - LastCollectionTime.Ticks;
+            long ticksSinceLastCollection = now - LastCollectionTime.Ticks;
             // On a first run the stored time is the default marker, so no offline time is credited
             // instead of years of earnings.
             if (LastCollectionTime == GalneZa.Pebble.Client.Constants.DEFAULT_GRUNT_DATETIME) {
-                msSinceLastCollection = 0;
+                ticksSinceLastCollection = 0;
             }
             foreach (KeyValuePair<BusinessType, Business> kvp in Businesses) {
                 Business business = kvp.Value;
                 if (business != null) {
-                    business.Update(now, msSinceLastCollection);
+                    business.Update(now, ticksSinceLastCollection);
                 }
             }
             // This is stored before the ad reset check so the day comparison below uses the
@@ -143,7 +141,7 @@ namespace GalneZa.Pebble.Client.State {
                 WatchedAdCount = 0;
             }
 
-            return msSinceLastCollection;
+            return ticksSinceLastCollection;
         }
 
         public double SkipAheadByDays(int numDays) {

@@ -131,28 +131,28 @@ namespace GalneZa.Pebble.Client.State
 
                 // Take the diamonds for ourselves.
                 User.Diamonds -= (int)cost;
-                DiamondUpgrade upgradeType = new DiamondUpgrade();
-				upgradeType.Time = TimeUtil.GetMsTime();
-                upgradeType.EmpireType = empire.Type;
-                upgradeType.UpgradeType = DiamondUpgradeStats.Get.getUpgradeType( upgradeID );
-                upgradeType.UpgradeValue = DiamondUpgradeStats.Get.getValue( upgradeID );
-                upgradeType.Cost = (int)cost;
+                DiamondUpgrade diamondUpgrade = new DiamondUpgrade();
+				diamondUpgrade.Time = TimeUtil.GetMsTime();
+                diamondUpgrade.EmpireType = empire.Type;
+                diamondUpgrade.UpgradeType = DiamondUpgradeStats.Get.getUpgradeType( upgradeID );
+                diamondUpgrade.UpgradeValue = DiamondUpgradeStats.Get.getValue( upgradeID );
+                diamondUpgrade.Cost = (int)cost;
 
                 // log if they got resources in this upgrade
                 double cashDiff = empire.Cash - cashInFirstEmpire;
                 double seedsDiff = empire.Seed - seedsInFirstEmpire;
                 if( cashDiff > 0 )
                 {
-                    upgradeType.ResourceGained = cashDiff;
-                    upgradeType.ResourceGainedType = BusinessResourceType.CASH;
+                    diamondUpgrade.ResourceGained = cashDiff;
+                    diamondUpgrade.ResourceGainedType = BusinessResourceType.CASH;
                 }
                 else if( seedsDiff > 0 )
                 {
-                    upgradeType.ResourceGained = seedsDiff;
-                    upgradeType.ResourceGainedType = BusinessResourceType.SEED;
+                    diamondUpgrade.ResourceGained = seedsDiff;
+                    diamondUpgrade.ResourceGainedType = BusinessResourceType.SEED;
                 }
 
-                NetworkConnection.SendStat<DiamondUpgrade>( upgradeType );
+                NetworkConnection.SendStat<DiamondUpgrade>( diamondUpgrade );
                 return true;
             }
             return false;

@@ -38,8 +38,8 @@ namespace GalneZa.Pebble.Client.State
                     // Try to copy an error backup for later analysis.
                     try
                     {
-                        String destination = Application.persistentDataPath + "/" + SAVE_FILENAME;
-                        File.Copy( destination, destination+".backup" );
+                        String savePath = Application.persistentDataPath + "/" + SAVE_FILENAME;
+                        File.Copy( savePath, savePath+".backup" );
                     }
                     catch( Exception copyEx )
                     {
@@ -76,11 +76,11 @@ namespace GalneZa.Pebble.Client.State
                 message.WriteAll( gw );
                 byte[] objBytes = memoryStream.ToArray();
                 using( Stream stream = File.Create( Application.persistentDataPath + "/" + filename ) )
-                using( BinaryWriter br = new BinaryWriter( stream ) )
+                using( BinaryWriter bw = new BinaryWriter( stream ) )
                 {
                     byte[] wrapped = wrapper.WrapOut( objBytes );
-                    br.Write( wrapped.Length );
-                    br.Write( wrapped );
+                    bw.Write( wrapped.Length );
+                    bw.Write( wrapped );
                 }
             }
         }

@@ -48,10 +48,10 @@ namespace GalneZa.Pebble.Client.UI {
 			offsetY += Time.deltaTime * DirectionY * -1f * Speed;
 			
 			// Optional sin offset
-			float offsetYSign = Mathf.Sin(Time.time * 2f * Mathf.PI / YSinPeriod) * YSinAmplitude;
+			float offsetYSine = Mathf.Sin(Time.time * 2f * Mathf.PI / YSinPeriod) * YSinAmplitude;
 			// The sine bob is added only at draw time and never stored in offsetY, so it stays
 			// bounded by YSinAmplitude instead of drifting.
-			image.uvRect = new Rect(0f + offsetX, 0f + offsetY + offsetYSign, uvX, uvY);
+			image.uvRect = new Rect(0f + offsetX, 0f + offsetY + offsetYSine, uvX, uvY);
 		}
 	}
 }

@@ -32,14 +32,14 @@ namespace GalneZa.Pebble.Client.UI
 				cash = GameStateUpdater.Instance.StarterEmpire.Cash;
 			}
 			string unit;
-			string x = LargeNumberHelper.toUpperCaseString(cash, out unit);
+			string formattedCash = LargeNumberHelper.toUpperCaseString(cash, out unit);
 			if (CombineValueAndDenomination) 
 			{
-				NumberValue.text = Strings.Get("CASH_FORMAT", x) + " " + unit;
+				NumberValue.text = Strings.Get("CASH_FORMAT", formattedCash) + " " + unit;
 			} 
 			else 
 			{
-				NumberValue.text = Strings.Get("CASH_FORMAT", x);
+				NumberValue.text = Strings.Get("CASH_FORMAT", formattedCash);
 				NumberDemomination.text = unit;
 			}
 		}

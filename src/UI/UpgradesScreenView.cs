@@ -166,12 +166,12 @@ namespace GalneZa.Pebble.Client.UI
                     case CASH_TAB:
                         // Loops until BuyCashUpgrade returns false, so termination depends on that
                         // call eventually failing.
-                        bool estimateHasWorked = true;
-                        while (estimateHasWorked == true)
+                        bool isBought = true;
+                        while (isBought)
                         {
                             int id = empire.GetNextUpgrade();
-                            estimateHasWorked = empire.BuyCashUpgrade(id);
-                            if (estimateHasWorked == true)
+                            isBought = empire.BuyCashUpgrade(id);
+                            if (isBought)
                             {
                                 RectTransform parent = rowContents[tabIndex];
                                 // Throws if the bought upgrade has no row under its id name, for
@@ -180,16 +180,16 @@ namespace GalneZa.Pebble.Client.UI
                                 AddNewRow(empire, tabIndex, CashUpgradeStats.Get);
                             }
                         }
-                        BusinessPanelView pboody = GameObject.FindObjectOfType<BusinessPanelView>();
-                        if (pboody)
+                        BusinessPanelView businessPanelView = GameObject.FindObjectOfType<BusinessPanelView>();
+                        if (businessPanelView)
                         {
-                            pboody.OnSetEasyUpgrade(empire.GetNextUpgrade(), true);
+                            businessPanelView.OnSetEasyUpgrade(empire.GetNextUpgrade(), true);
                         }
 
                         break;
                     case SEEDS_TAB:
-                        estimateHasWorked = true;
-                        while (estimateHasWorked == true)
+                        isBought = true;
+                        while (isBought)
                         {
                             int id = empire.GetNextSeedUpgrade();
                             double cost = AngelUpgradeStats.Get.getCost(id);
@@ -199,8 +199,8 @@ namespace GalneZa.Pebble.Client.UI
                             {
                                 break;
                             }
-                            estimateHasWorked = empire.BuySeedsUpgrade(id,true);
-                            if (estimateHasWorked == true)
+                            isBought = empire.BuySeedsUpgrade(id,true);
+                            if (isBought)
                             {
                                 ClearRow(empire, id, tabIndex, AngelUpgradeStats.Get);
                             }
@@ -358,10 +358,10 @@ namespace GalneZa.Pebble.Client.UI
                                 setTutorialContent();
                             }
 
-                            BusinessPanelView pboody = GameObject.FindObjectOfType<BusinessPanelView>();
-                            if (pboody)
+                            BusinessPanelView businessPanelView = GameObject.FindObjectOfType<BusinessPanelView>();
+                            if (businessPanelView)
                             {
-                                pboody.OnSetEasyUpgrade(empire.GetNextUpgrade(), true);
+                                businessPanelView.OnSetEasyUpgrade(empire.GetNextUpgrade(), true);
                             }
                         }
                         // The row is destroyed before AddNewRow scans, but Destroy is deferred to
@@ -389,8 +389,8 @@ namespace GalneZa.Pebble.Client.UI
             }
             else
             {
-                ScreenManager system = GameObject.FindObjectOfType<ScreenManager>();
-                system.ShowUIPrefab(system.notEnoughDiamondsPrefab, true);
+                ScreenManager screenManager = GameObject.FindObjectOfType<ScreenManager>();
+                screenManager.ShowUIPrefab(screenManager.notEnoughDiamondsPrefab, true);
                 Debug.Log("Failed to buy upgrade " + DiamondUpgradeStats.Get + ", id=" + message.UpgradeId);
             }
         }

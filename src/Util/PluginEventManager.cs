@@ -41,12 +41,12 @@ namespace GalneZa.Pebble.Client.Util
 				// The plugin sends "flag|id". The split stops at two parts, so any '|' inside the
 				// id stays in it. A missing id becomes empty, and a flag that is not "True" or
 				// "False" makes bool.Parse throw.
-				string[] array = arg.Split(ARG_SEPARATOR, 2);
-				bool isLimited = bool.Parse(array[0]);
+				string[] parts = arg.Split(ARG_SEPARATOR, 2);
+				bool isLimited = bool.Parse(parts[0]);
 				string advertisingId = string.Empty;
-				if (array.Length > 1)
+				if (parts.Length > 1)
 				{
-					advertisingId = array[1];
+					advertisingId = parts[1];
 				}
 				PluginEventManager.obtainAdvertisingIdEvent(advertisingId, isLimited);
 			}

@@ -34,8 +34,8 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI {
 		void Start() {
 			// Collected once at start, so business views added later get no multiplier or effect
 			// updates.
-			foreach (GalneZa.Pebble.Client.UI.BusinessView yup in this.GetComponentsInChildren(typeof(GalneZa.Pebble.Client.UI.BusinessView))) {
-				businessViews.Add (yup);
+			foreach (GalneZa.Pebble.Client.UI.BusinessView view in this.GetComponentsInChildren(typeof(GalneZa.Pebble.Client.UI.BusinessView))) {
+				businessViews.Add (view);
 			}
 
 			txtAdButton = this.transform.Find ("BottomPanel/AdsButton/Text").GetComponent<Text> ();
@@ -99,8 +99,8 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI {
 
 		public void OnBuyMultiplierUpdated() {
 			int multiplier = multiplierButton.Multiplier;
-			foreach (GalneZa.Pebble.Client.UI.BusinessView yup in businessViews) {
-				yup.OnBuyMultiplierUpdated(multiplier);
+			foreach (GalneZa.Pebble.Client.UI.BusinessView view in businessViews) {
+				view.OnBuyMultiplierUpdated(multiplier);
 			}
 		}
 
@@ -134,12 +134,12 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI {
 
 		public void OnUpgradesButtonClicked() {
 			ScreenManager sm = GameObject.FindObjectOfType<ScreenManager>();
-			GameObject o = sm.ShowUIPrefab(sm.upgradesScreenPrefab, true);
-			GalneZa.Pebble.Client.UI.UpgradesScreenView v = o.GetComponent<GalneZa.Pebble.Client.UI.UpgradesScreenView>();
+			GameObject upgradesScreen = sm.ShowUIPrefab(sm.upgradesScreenPrefab, true);
+			GalneZa.Pebble.Client.UI.UpgradesScreenView upgradesScreenView = upgradesScreen.GetComponent<GalneZa.Pebble.Client.UI.UpgradesScreenView>();
 			int tab = PreferencesManager.GetInt(PrefType.NextUpgradeTabToOpen);
 			// -1 means no tab is pending; the stored key is used once and then deleted.
 			if (tab != -1) {
-				v.SetInitialTab(tab);
+				upgradesScreenView.SetInitialTab(tab);
 				PreferencesManager.DeleteKey(PrefType.NextUpgradeTabToOpen);
 			}
 		}
@@ -151,10 +151,10 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI {
 
 		public void OnShopButtonClicked() {
 			ScreenManager sm = GameObject.FindObjectOfType<ScreenManager>();
-			GameObject o = sm.ShowUIPrefab(sm.upgradesScreenPrefab, true);
-			GalneZa.Pebble.Client.UI.UpgradesScreenView v = o.GetComponent<GalneZa.Pebble.Client.UI.UpgradesScreenView>();
+			GameObject upgradesScreen = sm.ShowUIPrefab(sm.upgradesScreenPrefab, true);
+			GalneZa.Pebble.Client.UI.UpgradesScreenView upgradesScreenView = upgradesScreen.GetComponent<GalneZa.Pebble.Client.UI.UpgradesScreenView>();
 			// The shop is the upgrades screen's diamonds tab.
-			v.SetInitialTab(GalneZa.Pebble.Client.UI.UpgradesScreenView.DIAMONDS_TAB);
+			upgradesScreenView.SetInitialTab(GalneZa.Pebble.Client.UI.UpgradesScreenView.DIAMONDS_TAB);
 		}
 
 		public void OnSetAvatar(int avatar) {

@@ -117,8 +117,8 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
             // there.
             if (txtTimeLeft.IsActive())
             {
-                long timeLeftInMs = empire.GetAdBonusTimeLeft();
-                txtTimeLeft.text = Strings.FormatTimeLeft(timeLeftInMs);
+                long timeLeft = empire.GetAdBonusTimeLeft();
+                txtTimeLeft.text = Strings.FormatTimeLeft(timeLeft);
             }
         }
 
@@ -195,8 +195,8 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
 
         public void ClosePopup()
         {
-            ScreenManager system = GameObject.FindObjectOfType<ScreenManager>();
-            system.PopScreen();
+            ScreenManager screenManager = GameObject.FindObjectOfType<ScreenManager>();
+            screenManager.PopScreen();
         }
     }
 }

@@ -26,7 +26,7 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
         /// <summary>
         /// Set all of the text in WelcomeBackPopup
         /// </summary>
-        /// <param name="ticksElapsed">Milliseconds that we've been away from the game</param>
+        /// <param name="ticksElapsed">Ticks that we've been away from the game</param>
         /// <param name="cashGained">Cash that we gained since last time we played</param>
         public void SetData(long ticksElapsed, double cashGained)
         {
@@ -105,8 +105,8 @@ namespace GalneZa.Pebble.Client.Assets.Code.UI
         /// </summary>
         public void ClosePopup()
         {
-            ScreenManager system = GameObject.FindObjectOfType<ScreenManager>();
-            system.PopScreen();
+            ScreenManager screenManager = GameObject.FindObjectOfType<ScreenManager>();
+            screenManager.PopScreen();
         }
     }
 }
