@@ -321,9 +321,8 @@ namespace GalneZa.Pebble.Client.State {
                         break;
                 }
             }
-            // Here diamond values are summed, each times its purchase count, unlike the
-            // incremental formula in AddDiamondUpgrade. So the two paths can give different totals
-            // for the same purchases.
+            // Here diamond values are summed, each times its purchase count; AddDiamondUpgrade
+            // reaches the same total one purchase at a time.
             TotalDiamondMultiplier = 0;
             foreach (KeyValuePair<int, int> diamondPair in data.DiamondUpgradesBought) {
                 int upgradeId = diamondPair.Key;
