@@ -381,10 +381,10 @@ namespace GalneZa.Pebble.Client.State {
             int retVal = 0;
             foreach (KeyValuePair<int, int> pair in data.DiamondUpgradesBought) {
                 if (DiamondUpgradeStats.Get.getUpgradeType(pair.Key) == UpgradeType.PROFIT_ALL_MULTIPLIER) {
-                    int tempVal = (int) DiamondUpgradeStats.Get.getValue(pair.Key);
+                    int multiplier = (int) DiamondUpgradeStats.Get.getValue(pair.Key);
                     // Only upgrades bought at least once count. The value is truncated to int.
                     if (pair.Value > 0) {
-                        retVal = Math.Max(retVal, tempVal);
+                        retVal = Math.Max(retVal, multiplier);
                     }
                 }
             }
