@@ -173,11 +173,9 @@ namespace GalneZa.Pebble.Client.UI
                             isBought = empire.BuyCashUpgrade(id);
                             if (isBought)
                             {
-                                RectTransform parent = rowContents[tabIndex];
                                 // Throws if the bought upgrade has no row under its id name, for
                                 // example when it was beyond the shown limit.
-                                RemoveRow(parent.Find(id.ToString()).gameObject);
-                                AddNewRow(empire, tabIndex, CashUpgradeStats.Get);
+                                ClearRow(empire, id, tabIndex, CashUpgradeStats.Get);
                             }
                         }
                         BusinessPanelView businessPanelView = GameObject.FindObjectOfType<BusinessPanelView>();
